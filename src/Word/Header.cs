@@ -1,0 +1,13 @@
+using System;
+
+namespace Valsatia.Word
+{
+    [Objo.Runtime.Abstractions.ObjoExport]
+    public class Header : Container
+    {
+        internal Header(nint instance) : base(instance)
+        {
+        }
+    }
+
+}
