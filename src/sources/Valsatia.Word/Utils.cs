@@ -19,7 +19,7 @@ namespace Valsatia.Word
         }
     }
 
-    internal class Utils
+    internal static class Utils
     {
         [DllImport("libWord", CallingConvention = CallingConvention.Cdecl)]
         internal static extern void Word_FreeBuffer(IntPtr buffer);
@@ -36,7 +36,7 @@ namespace Valsatia.Word
         [DllImport("libWord", CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr WordArrayElementAt(IntPtr instance, long index);
 
-        internal static void StringToUtf8IntPtr(IntPtr instance, string value, Action<IntPtr, IntPtr> setter)
+        internal static void StringToUtf8IntPtr(this IntPtr instance, string value, Action<IntPtr, IntPtr> setter)
         {
             byte[] utf8Bytes = Encoding.UTF8.GetBytes(value + "\0");
             IntPtr ptr = Marshal.AllocHGlobal(utf8Bytes.Length);
@@ -51,7 +51,7 @@ namespace Valsatia.Word
             }
         }
 
-        internal static string IntPtrToStringUTF8(IntPtr nativeString, int error)
+        internal static string IntPtrToStringUTF8(this IntPtr nativeString, int error)
         {
             if (nativeString == IntPtr.Zero && error != 0)
             {
@@ -62,7 +62,7 @@ namespace Valsatia.Word
             return result ?? string.Empty;
         }
 
-        internal static string IntPtrToStringUTF8(IntPtr nativeString)
+        internal static string IntPtrToStringUTF8(this IntPtr nativeString)
         {
             if (nativeString == IntPtr.Zero)
             {
