@@ -156,7 +156,7 @@ public enum TableWidthModes : long
 [Objo.Runtime.Abstractions.ObjoExportAttribute]
 public enum TextCaps : long
 {
-    None = 1,
+    None = -1,
     Caps = 0,
     SmallCaps = 1,
 }

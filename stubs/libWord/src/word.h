@@ -108,6 +108,8 @@ extern const char* const REL_BASE; // http://schemas.openxmlformats.org/officeDo
 // Shared pieces of the document model.
 xml_node styleById(Doc& doc, const std::string& id);
 xml_node rPr(xml_node owner, bool create);
+long getAlignment(xml_node owner);            // w:pPr/w:jc of a paragraph or paragraph style
+void setAlignment(xml_node owner, long value);
 void setPlainText(xml_node run, const char* text);
 std::string plainText(xml_node run);
 xml_node newParagraph(xml_node where, bool before, const char* text); // a sibling of where
