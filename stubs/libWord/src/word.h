@@ -115,8 +115,8 @@ std::string plainText(xml_node run);
 xml_node newParagraph(xml_node where, bool before, const char* text); // a sibling of where
 xml_node newRun(xml_node parent, const char* text);                   // a new last run
 xml_node appendBlock(xml_node container, const char* name);           // before a body's final sectPr
-xml_node shd(xml_node pr, bool create);
 void getFill(xml_node pr, double* r, double* g, double* b, double* a, bool* has);
 void setFill(xml_node pr, double r, double g, double b);
-void* borderHandle(Handle* h, xml_node owner, const char* prName, const char* bordersName, long part);
+// A TableBorder on an edge of a table (w:tbl), cell (w:tc), table style (w:style) or its part (w:tblStylePr).
+void* borderHandle(Handle* h, long part);
 std::vector<xml_node> headerFooterRoots(Doc& doc);
