@@ -30,7 +30,7 @@ public abstract class Files : IDisposable
         using var package = WordprocessingDocument.Open(path, false);
         var errors = new OpenXmlValidator(FileFormatVersions.Microsoft365).Validate(package)
             .Select(e => $"{e.Path?.PartUri} {e.Path?.XPath}: {e.Description}");
-        Assert.Empty(errors);
+        Assert.True(!errors.Any(), string.Join("\n", errors));
     }
 
     // A .docx of the given body XML (and further parts), as another program writes it.

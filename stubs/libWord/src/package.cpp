@@ -118,6 +118,8 @@ static const std::map<std::string, std::vector<std::string>>& schema() {
                         "w:hidden", "w:uiPriority", "w:semiHidden", "w:unhideWhenUsed", "w:qFormat",
                         "w:locked", "w:personal", "w:personalCompose", "w:personalReply", "w:rsid", "w:pPr",
                         "w:rPr", "w:tblPr", "w:trPr", "w:tcPr", "w:tblStylePr"};
+        m["w:styles"] = {"w:docDefaults", "w:latentStyles", "w:style"};
+        m["w:docDefaults"] = {"w:rPrDefault", "w:pPrDefault"};
         m["w:tblStylePr"] = {"w:pPr", "w:rPr", "w:tblPr", "w:trPr", "w:tcPr"};
         m["w:tblBorders"] = borders;
         m["w:tcBorders"] = borders;
@@ -394,6 +396,17 @@ std::string addXmlPart(Doc& doc, const std::string& name, const std::string& typ
     return addRelationship(doc, source, relType, target);
 }
 
+xml_node relatedPart(Doc& doc, const std::string& source, const std::string& relType, const std::string& name,
+                     const std::string& type, const std::string& xml) {
+    std::string found;
+    for (xml_node rel : relationships(doc, source).children("Relationship"))
+        if (relType == rel.attribute("Type").value()) found = resolveTarget(source, rel.attribute("Target").value());
+    if (found.empty() || !doc.has(found)) addXmlPart(doc, found = name, type, source, relType, xml);
+    return doc.part(found).document_element();
+}
+
+std::string ns(const char* prefix, const char* uri) { return std::string(" xmlns:") + prefix + "=\"" + uri + "\""; }
+
 void declareNamespace(xml_node root, const char* prefix) {
     static const std::map<std::string, std::string> uris = {
         {"w", W_NS}, {"r", R_NS},
@@ -409,7 +422,6 @@ void declareNamespace(xml_node root, const char* prefix) {
 
 // ---- section 1: create, open, save ----
 
-static std::string ns(const char* prefix, const char* uri) { return std::string(" xmlns:") + prefix + "=\"" + uri + "\""; }
 
 WORD_API void* WordDocument_Create(const char* path, int* error) {
     auto doc = std::make_shared<Doc>();
@@ -424,11 +436,7 @@ WORD_API void* WordDocument_Create(const char* path, int* error) {
                "<w:document" + ns("w", W_NS) + ns("r", R_NS) + "><w:body><w:sectPr>"
                "<w:pgSz w:w=\"11906\" w:h=\"16838\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" w:bottom=\"1440\""
                " w:left=\"1440\" w:header=\"720\" w:footer=\"720\" w:gutter=\"0\"/></w:sectPr></w:body></w:document>");
-    addXmlPart(*doc, "word/styles.xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.styles+xml",
-               doc->main, std::string(REL_BASE) + "/styles",
-               "<w:styles" + ns("w", W_NS) + "><w:docDefaults><w:rPrDefault><w:rPr/></w:rPrDefault><w:pPrDefault/>"
-               "</w:docDefaults><w:style w:type=\"paragraph\" w:default=\"1\" w:styleId=\"Normal\">"
-               "<w:name w:val=\"Normal\"/><w:qFormat/></w:style></w:styles>");
+    styles(*doc);
     if (!doc->save(doc->path)) return fail(error, ErrWrite), nullptr;
     return newHandle(doc, KDocument, doc->part(doc->main).child("w:document").child("w:body"));
 }
@@ -449,18 +457,11 @@ WORD_API void WordDocument_SaveAs(void* instance, const char* path) {
 // ---- section 1: core properties ----
 
 static xml_node coreProperties(Doc& doc) {
-    std::string name;
-    for (xml_node rel : relationships(doc, "").children("Relationship"))
-        if (std::string(rel.attribute("Type").value()) == CORE_REL) name = resolveTarget("", rel.attribute("Target").value());
-    if (name.empty() || !doc.has(name)) {
-        name = "docProps/core.xml";
-        addXmlPart(doc, name, "application/vnd.openxmlformats-package.core-properties+xml", "", CORE_REL,
-                   "<cp:coreProperties" + ns("cp", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties") +
-                   ns("dc", "http://purl.org/dc/elements/1.1/") + ns("dcterms", "http://purl.org/dc/terms/") +
-                   ns("dcmitype", "http://purl.org/dc/dcmitype/") +
-                   ns("xsi", "http://www.w3.org/2001/XMLSchema-instance") + "/>");
-    }
-    return doc.part(name).child("cp:coreProperties");
+    return relatedPart(doc, "", CORE_REL, "docProps/core.xml", "application/vnd.openxmlformats-package.core-properties+xml",
+                       "<cp:coreProperties" + ns("cp", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties") +
+                       ns("dc", "http://purl.org/dc/elements/1.1/") + ns("dcterms", "http://purl.org/dc/terms/") +
+                       ns("dcmitype", "http://purl.org/dc/dcmitype/") +
+                       ns("xsi", "http://www.w3.org/2001/XMLSchema-instance") + "/>");
 }
 
 static char* getCore(void* instance, const char* name, int* error) {

@@ -167,7 +167,7 @@ static xml_node borders(xml_node owner, bool create) {
 
 void* borderHandle(Handle* h, long part) {
     bool diagonal = part == 6 || part == 7;
-    if (part < 0 || part > 7 || (diagonal && !strcmp(h->node.name(), "w:tbl"))) return nullptr;
+    if (part < 0 || part > 7 || (diagonal && tableLevel(h->node))) return nullptr;
     return newHandle(h->doc, KBorder, h->node, part);
 }
 

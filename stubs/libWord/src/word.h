@@ -99,6 +99,10 @@ std::string contentType(Doc& doc, const std::string& part);
 // A new XML part with its content type and a relationship from source; returns the relationship id.
 std::string addXmlPart(Doc& doc, const std::string& name, const std::string& type, const std::string& source,
                        const std::string& relType, const std::string& xml);
+// The root of the part that source relates to with relType, made from xml when there is none.
+xml_node relatedPart(Doc& doc, const std::string& source, const std::string& relType, const std::string& name,
+                     const std::string& type, const std::string& xml);
+std::string ns(const char* prefix, const char* uri); // an xmlns:prefix declaration
 void declareNamespace(xml_node root, const char* prefix);
 
 extern const char* const W_NS;
@@ -106,7 +110,7 @@ extern const char* const R_NS;
 extern const char* const REL_BASE; // http://schemas.openxmlformats.org/officeDocument/2006/relationships
 
 // Shared pieces of the document model.
-xml_node styleById(Doc& doc, const std::string& id);
+xml_node styles(Doc& doc); // w:styles of the styles part, made when missing
 xml_node rPr(xml_node owner, bool create);
 long getAlignment(xml_node owner);            // w:pPr/w:jc of a paragraph or paragraph style
 void setAlignment(xml_node owner, long value);
