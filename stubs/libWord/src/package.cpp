@@ -120,6 +120,7 @@ static const std::map<std::string, std::vector<std::string>>& schema() {
                         "w:rPr", "w:tblPr", "w:trPr", "w:tcPr", "w:tblStylePr"};
         m["w:styles"] = {"w:docDefaults", "w:latentStyles", "w:style"};
         m["w:docDefaults"] = {"w:rPrDefault", "w:pPrDefault"};
+        m["w:numPr"] = {"w:ilvl", "w:numId"};
         m["w:tblStylePr"] = {"w:pPr", "w:rPr", "w:tblPr", "w:trPr", "w:tcPr"};
         m["w:tblBorders"] = borders;
         m["w:tcBorders"] = borders;
@@ -161,8 +162,7 @@ std::vector<xml_node> children(xml_node parent, const char* name) {
     return list;
 }
 
-xml_node ensure(xml_node parent, const char* name) {
-    if (xml_node found = parent.child(name)) return found;
+xml_node insertOrdered(xml_node parent, const char* name) {
     auto known = schema().find(parent.name());
     if (known != schema().end()) {
         const auto& order = known->second;
@@ -173,6 +173,11 @@ xml_node ensure(xml_node parent, const char* name) {
                 return parent.insert_child_before(name, sibling);
     }
     return parent.append_child(name);
+}
+
+xml_node ensure(xml_node parent, const char* name) {
+    xml_node found = parent.child(name);
+    return found ? found : insertOrdered(parent, name);
 }
 
 void removeChild(xml_node parent, const char* name) {
@@ -396,12 +401,20 @@ std::string addXmlPart(Doc& doc, const std::string& name, const std::string& typ
     return addRelationship(doc, source, relType, target);
 }
 
+std::vector<std::string> relatedParts(Doc& doc, const std::string& source, const std::string& relType) {
+    std::vector<std::string> parts;
+    for (xml_node rel : relationships(doc, source).children("Relationship")) {
+        std::string part = resolveTarget(source, rel.attribute("Target").value());
+        if (relType == rel.attribute("Type").value() && doc.has(part)) parts.push_back(part);
+    }
+    return parts;
+}
+
 xml_node relatedPart(Doc& doc, const std::string& source, const std::string& relType, const std::string& name,
                      const std::string& type, const std::string& xml) {
-    std::string found;
-    for (xml_node rel : relationships(doc, source).children("Relationship"))
-        if (relType == rel.attribute("Type").value()) found = resolveTarget(source, rel.attribute("Target").value());
-    if (found.empty() || !doc.has(found)) addXmlPart(doc, found = name, type, source, relType, xml);
+    auto parts = relatedParts(doc, source, relType);
+    std::string found = parts.empty() ? "" : parts[0];
+    if (found.empty()) addXmlPart(doc, found = name, type, source, relType, xml);
     return doc.part(found).document_element();
 }
 

@@ -69,6 +69,7 @@ inline std::string str(const char* s) { return s ? s : ""; }
 // Children in schema order: a child made by ensure() goes before the first sibling that the schema
 // puts after it.
 xml_node ensure(xml_node parent, const char* name);
+xml_node insertOrdered(xml_node parent, const char* name); // a new child, after its namesakes
 void removeChild(xml_node parent, const char* name);
 xml_node child(xml_node parent, const char* name); // the first such child, empty when none
 std::vector<xml_node> children(xml_node parent, const char* name);
@@ -99,6 +100,7 @@ std::string contentType(Doc& doc, const std::string& part);
 // A new XML part with its content type and a relationship from source; returns the relationship id.
 std::string addXmlPart(Doc& doc, const std::string& name, const std::string& type, const std::string& source,
                        const std::string& relType, const std::string& xml);
+std::vector<std::string> relatedParts(Doc& doc, const std::string& source, const std::string& relType);
 // The root of the part that source relates to with relType, made from xml when there is none.
 xml_node relatedPart(Doc& doc, const std::string& source, const std::string& relType, const std::string& name,
                      const std::string& type, const std::string& xml);
@@ -123,4 +125,5 @@ void getFill(xml_node pr, double* r, double* g, double* b, double* a, bool* has)
 void setFill(xml_node pr, double r, double g, double b);
 // A TableBorder on an edge of a table (w:tbl), cell (w:tc), table style (w:style) or its part (w:tblStylePr).
 void* borderHandle(Handle* h, long part);
+xml_node finalSection(Doc& doc); // the body's final w:sectPr, made when missing
 std::vector<xml_node> headerFooterRoots(Doc& doc);
