@@ -33,7 +33,7 @@ public abstract class Files : IDisposable
         Assert.True(!errors.Any(), string.Join("\n", errors));
     }
 
-    // A .docx of the given body XML (and further parts), as another program writes it.
+    // A .docx of the given body XML and further parts (XML, or other data as text), as another program writes it.
     public string Package(string name, string body, params (string Part, string Xml)[] more)
     {
         var path = PathOf(name);
@@ -41,7 +41,7 @@ public abstract class Files : IDisposable
         void Add(string part, string xml)
         {
             using var writer = new StreamWriter(zip.CreateEntry(part).Open());
-            writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>" + xml);
+            writer.Write(part.EndsWith("ml") || part.EndsWith(".rels") ? "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>" + xml : xml);
         }
         Add("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Default Extension=\"png\" ContentType=\"image/png\"/><Default Extension=\"svg\" ContentType=\"image/svg+xml\"/><Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/><Override PartName=\"/word/header1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.header+xml\"/></Types>");
         Add("_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>");

@@ -287,7 +287,7 @@ bool Doc::save(const std::string& to) {
 
 // Word wants a paragraph in every header, footer and table cell.
 static void fillEmpty(pugi::xml_document& part) {
-    for (const char* name : {"//w:tc", "//w:hdr", "//w:ftr"})
+    for (const char* name : {"//w:tc", "//w:hdr", "//w:ftr", "//w:txbxContent"})
         for (auto& found : part.select_nodes(name))
             if (!found.node().child("w:p")) found.node().append_child("w:p");
 }
@@ -395,10 +395,13 @@ std::string addXmlPart(Doc& doc, const std::string& name, const std::string& typ
                        const std::string& relType, const std::string& xml) {
     doc.addPart(name, XML_DECL + xml);
     addContentType(doc, name, type);
+    return addRelationship(doc, source, relType, relativeTarget(source, name));
+}
+
+std::string relativeTarget(const std::string& source, const std::string& part) {
     size_t slash = source.rfind('/');
     std::string dir = slash == std::string::npos ? "" : source.substr(0, slash + 1);
-    std::string target = name.compare(0, dir.size(), dir) == 0 ? name.substr(dir.size()) : "/" + name;
-    return addRelationship(doc, source, relType, target);
+    return part.compare(0, dir.size(), dir) == 0 ? part.substr(dir.size()) : "/" + part;
 }
 
 std::vector<std::string> relatedParts(Doc& doc, const std::string& source, const std::string& relType) {

@@ -95,6 +95,7 @@ std::string addRelationship(Doc& doc, const std::string& source, const std::stri
 std::string relationshipTarget(Doc& doc, const std::string& source, const std::string& id,
                                bool* external = nullptr);
 std::string resolveTarget(const std::string& source, const std::string& target);
+std::string relativeTarget(const std::string& source, const std::string& part); // part as source's rels name it
 void addContentType(Doc& doc, const std::string& part, const std::string& type);
 std::string contentType(Doc& doc, const std::string& part);
 // A new XML part with its content type and a relationship from source; returns the relationship id.
