@@ -2,6 +2,7 @@
 // items, paragraphs, runs (a complex field counted as one logical run), tab segments and hyperlinks.
 #include "word.h"
 
+#include <algorithm>
 #include <cstring>
 
 // ---- containers ----
@@ -198,3 +199,127 @@ WORD_API void* WordParagraph_RunAt(void* p, int64_t index) {
 }
 
 WORD_API void* WordParagraph_AppendRun(void* p, const char* text) { return same(H(p), KRun, newRun(H(p)->node, text)); }
+
+// ---- fields: the parts of a logical run and its instruction ----
+
+WORD_API int64_t WordRun_ComplexRunPartCount(void* run) { return fieldParts(H(run)->node).size(); }
+
+WORD_API void* WordRun_ComplexRunPart(void* run, int64_t index, int* error) {
+    auto parts = fieldParts(H(run)->node);
+    if (parts.empty()) return fail(error, ErrNotField), nullptr;
+    if (index < 0 || index >= (int64_t)parts.size()) return fail(error, ErrRange), nullptr;
+    return newHandle(H(run)->doc, KRun, parts[index]);
+}
+
+WORD_API int64_t WordRun_GetFieldSeparator(void* run) {
+    static const char* const TYPES[] = {"begin", "end", "separate"};
+    return indexOf(TYPES, 3, fieldChar(H(run)->node).c_str(), -1);
+}
+
+WORD_API uint8_t WordRun_GetFieldSeparatorLock(void* run) { return H(run)->node.child("w:fldChar").attribute("w:fldLock").as_bool(); }
+WORD_API char* WordRun_GetInstrText(void* run) { return dup(H(run)->node.child("w:instrText").text().get()); }
+
+// The field's own instruction: the instrText of its runs before its "separate", nested fields left out.
+static std::string instruction(const std::vector<xml_node>& parts) {
+    std::string text;
+    int depth = 0;
+    for (xml_node r : parts) {
+        std::string type = fieldChar(r);
+        depth += type == "begin" ? 1 : type == "end" ? -1 : 0;
+        if (depth == 1 && type == "separate") break;
+        if (depth == 1) text += r.child("w:instrText").text().get();
+    }
+    size_t first = text.find_first_not_of(" \t"), last = text.find_last_not_of(" \t");
+    return first == std::string::npos ? "" : text.substr(first, last - first + 1);
+}
+
+static std::string firstWord(const std::string& text, size_t from = 0) {
+    size_t start = text.find_first_not_of(" \t", from);
+    if (start == std::string::npos) return "";
+    return text.substr(start, text.find_first_of(" \t", start) - start);
+}
+
+WORD_API int64_t WordRun_ComplexRunFieldType(void* run) {
+    static const char* const TYPES[] = {"", "DATE", "TIME", "HYPERLINK", "PAGE", "NUMPAGES"};
+    auto parts = fieldParts(H(run)->node);
+    return parts.empty() ? 0 : indexOf(TYPES, 6, firstWord(instruction(parts)).c_str(), -2);
+}
+
+WORD_API char* WordRun_ComplexRunFieldData(void* run) {
+    auto parts = fieldParts(H(run)->node);
+    return parts.empty() ? nullptr : dup(instruction(parts));
+}
+
+// ---- mail merge ----
+
+static bool isMergeField(const std::string& instr, const char* fieldName) {
+    std::string keyword = firstWord(instr);
+    if (strcasecmp(keyword.c_str(), "MERGEFIELD")) return false;
+    std::string name = firstWord(instr, instr.find(keyword) + keyword.size());
+    name.erase(std::remove(name.begin(), name.end(), '"'), name.end());
+    return !strcasecmp(name.c_str(), str(fieldName).c_str());
+}
+
+// Replaces the field (its runs, or a w:fldSimple) with one plain run holding data, formatted as model.
+static xml_node mergeInto(const std::vector<xml_node>& field, xml_node model, const char* data) {
+    xml_node run = field[0].parent().insert_child_before("w:r", field[0]);
+    if (xml_node format = model.child("w:rPr")) run.append_copy(format);
+    setPlainText(run, data);
+    for (xml_node n : field) n.parent().remove_child(n);
+    return run;
+}
+
+static xml_node mergeComplex(xml_node begin, const char* fieldName, const char* data) {
+    auto parts = fieldParts(begin);
+    if (parts.empty() || !isMergeField(instruction(parts), fieldName)) return xml_node();
+    auto result = resultRuns(parts);
+    return mergeInto(parts, result.empty() ? begin : result[0], data);
+}
+
+WORD_API void WordDocument_ApplyFieldData(void* d, const char* fieldName, const char* data) {
+    std::vector<xml_node> roots = headerFooterRoots(*H(d)->doc);
+    roots.push_back(H(d)->node);
+    for (xml_node root : roots) {
+        for (const auto& simple : root.select_nodes(".//w:fldSimple"))
+            if (isMergeField(simple.node().attribute("w:instr").value(), fieldName))
+                mergeInto({simple.node()}, simple.node().child("w:r"), data);
+        for (const auto& parent : root.select_nodes(".//w:p | .//w:hyperlink"))
+            for (xml_node run : logicalRuns(parent.node())) mergeComplex(run, fieldName, data);
+    }
+}
+
+WORD_API void WordRun_ApplyFieldData(void* run, const char* fieldName, const char* data, int* error) {
+    if (fieldParts(H(run)->node).empty()) return fail(error, ErrNotField);
+    if (xml_node merged = mergeComplex(H(run)->node, fieldName, data)) H(run)->node = merged;
+}
+
+// ---- bookmarks ----
+
+static std::vector<xml_node> bookmarks(Doc& doc) {
+    std::vector<xml_node> list;
+    for (const auto& found : doc.part(doc.main).select_nodes("//w:body//w:bookmarkStart")) list.push_back(found.node());
+    return list;
+}
+
+WORD_API void* WordDocument_GetBookmarks(void* d) {
+    Handle* array = newHandle(H(d)->doc, KArray, xml_node());
+    for (xml_node start : bookmarks(*H(d)->doc)) array->items.push_back(newHandle(H(d)->doc, KBookmark, start));
+    return array;
+}
+
+WORD_API char* WordBookmark_GetName(void* b) { return dup(H(b)->node.attribute("w:name").value()); }
+
+WORD_API void WordBookmark_SetName(void* b, const char* name, int* error) {
+    if (str(name).empty()) return fail(error, ErrArgument);
+    for (xml_node other : bookmarks(*H(b)->doc))
+        if (other != H(b)->node && str(name) == other.attribute("w:name").value()) return fail(error, ErrNameUsed);
+    attr(H(b)->node, "w:name", name);
+}
+
+WORD_API void WordDocument_RemoveBookmark(void* d, void* b) {
+    xml_node start = H(b)->node;
+    std::string id = start.attribute("w:id").value();
+    for (const auto& end : H(d)->doc->part(H(d)->doc->main).select_nodes("//w:bookmarkEnd"))
+        if (id == end.node().attribute("w:id").value()) end.node().parent().remove_child(end.node());
+    start.parent().remove_child(start);
+}
