@@ -4,6 +4,7 @@
 #include "word.h"
 
 #include <cstring>
+#include <utility>
 
 xml_node rPr(xml_node owner, bool create) { return create ? ensure(owner, "w:rPr") : owner.child("w:rPr"); }
 static xml_node pPr(xml_node owner, bool create) { return create ? ensure(owner, "w:pPr") : owner.child("w:pPr"); }
@@ -174,9 +175,8 @@ static double getIndent(void* p, const char* name, const char* other, int64_t un
 
 static void setIndent(void* p, const char* name, const char* other, int64_t unit, double value) {
     xml_node ind = ensure(pPr(H(p)->node, true), "w:ind");
-    ind.remove_attribute(other);
     double twips = toTwips(value, unit);
-    if (!strcmp(name, "w:firstLine") && twips < 0) name = "w:hanging", other = "w:firstLine", twips = -twips;
+    if (!strcmp(name, "w:firstLine") && twips < 0) std::swap(name, other), twips = -twips;
     ind.remove_attribute(other);
     attr(ind, name, std::to_string((long)twips));
 }
