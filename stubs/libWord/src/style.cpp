@@ -125,7 +125,5 @@ WORD_API void WordTableStylePart_SetBackgroundColor(void* p, double r, double g,
 WORD_API void WordTableStylePart_ClearBackgroundColor(void* p) { WordTableCell_ClearBackgroundColor(p); }
 
 WORD_API void WordTableStylePart_GetBackgroundColor(void* p, double* r, double* g, double* b, double* a, uint8_t* has) {
-    bool found;
-    getFill(H(p)->node.child("w:tcPr"), r, g, b, a, &found);
-    *has = found;
+    getFill(H(p)->node.child("w:tcPr"), r, g, b, a, has);
 }

@@ -7,7 +7,7 @@
 
 // The width of the text on the page: the body's final section less its margins.
 static double textWidth(Doc& doc) {
-    xml_node sect = doc.part(doc.main).child("w:document").child("w:body").child("w:sectPr");
+    xml_node sect = finalSection(doc);
     double width = sect.child("w:pgSz").attribute("w:w").as_double(11906);
     xml_node margins = sect.child("w:pgMar");
     return width - margins.attribute("w:left").as_double(1440) - margins.attribute("w:right").as_double(1440);
@@ -97,7 +97,7 @@ WORD_API void WordTable_SetColumnWidth(void* t, int64_t index, int64_t unit, dou
 
 // ---- shading: w:shd w:fill in a tblPr or tcPr ----
 
-void getFill(xml_node pr, double* r, double* g, double* b, double* a, bool* has) {
+void getFill(xml_node pr, double* r, double* g, double* b, double* a, uint8_t* has) {
     *has = parseColor(pr.child("w:shd").attribute("w:fill").value(), r, g, b, a);
 }
 
@@ -106,18 +106,15 @@ void setFill(xml_node pr, double r, double g, double b) {
 }
 
 WORD_API void WordTable_GetBackgroundColor(void* t, double* r, double* g, double* b, double* a, uint8_t* has) {
-    bool found;
-    getFill(H(t)->node.child("w:tblPr"), r, g, b, a, &found);
-    *has = found;
+    getFill(H(t)->node.child("w:tblPr"), r, g, b, a, has);
 }
 
 WORD_API void WordTable_SetBackgroundColor(void* t, double r, double g, double b, double) { setFill(ensure(H(t)->node, "w:tblPr"), r, g, b); }
 WORD_API void WordTable_ClearBackgroundColor(void* t) { removeChild(H(t)->node.child("w:tblPr"), "w:shd"); }
 
 WORD_API void WordTableCell_GetBackgroundColor(void* c, double* r, double* g, double* b, double* a, uint8_t* isEmpty) {
-    bool found;
-    getFill(H(c)->node.child("w:tcPr"), r, g, b, a, &found);
-    *isEmpty = !found;
+    getFill(H(c)->node.child("w:tcPr"), r, g, b, a, isEmpty);
+    *isEmpty = !*isEmpty;
 }
 
 WORD_API void WordTableCell_SetBackgroundColor(void* c, double r, double g, double b, double) { setFill(ensure(H(c)->node, "w:tcPr"), r, g, b); }

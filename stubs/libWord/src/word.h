@@ -122,7 +122,7 @@ std::string plainText(xml_node run);
 xml_node newParagraph(xml_node where, bool before, const char* text); // a sibling of where
 xml_node newRun(xml_node parent, const char* text);                   // a new last run
 xml_node appendBlock(xml_node container, const char* name);           // before a body's final sectPr
-void getFill(xml_node pr, double* r, double* g, double* b, double* a, bool* has);
+void getFill(xml_node pr, double* r, double* g, double* b, double* a, uint8_t* has);
 void setFill(xml_node pr, double r, double g, double b);
 // A TableBorder on an edge of a table (w:tbl), cell (w:tc), table style (w:style) or its part (w:tblStylePr).
 void* borderHandle(Handle* h, long part);
