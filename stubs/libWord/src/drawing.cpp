@@ -194,9 +194,9 @@ WORD_API void* WordShapeGroup_AppendShape(void* g, int64_t type, double x, doubl
 }
 
 WORD_API void* WordShapeGroup_GetShape(void* g, int64_t index, int* error) {
-    auto shapes = children(H(g)->node, "wps:wsp");
-    if (index < 0 || index >= (int64_t)shapes.size()) return fail(error, ErrRange), nullptr;
-    return newHandle(H(g)->doc, KShape, shapes[index]);
+    xml_node shape = nth(H(g)->node, "wps:wsp", index);
+    if (!shape) return fail(error, ErrRange), nullptr;
+    return newHandle(H(g)->doc, KShape, shape);
 }
 
 WORD_API int64_t WordShapeGroup_GetLastShapeIndex(void* g) { return (int64_t)children(H(g)->node, "wps:wsp").size() - 1; }

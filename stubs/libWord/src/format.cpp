@@ -228,10 +228,7 @@ WORD_API void* WordParagraph_AppendHyperlink(void* p, const char* text, const ch
     return newHandle(H(p)->doc, KHyperlink, link);
 }
 
-WORD_API void* WordHyperlink_RunAt(void* h, int64_t index) {
-    auto runs = children(H(h)->node, "w:r");
-    return index >= 0 && index < (int64_t)runs.size() ? newHandle(H(h)->doc, KRun, runs[index]) : nullptr;
-}
+WORD_API void* WordHyperlink_RunAt(void* h, int64_t index) { return same(H(h), KRun, nth(H(h)->node, "w:r", index)); }
 
 WORD_API void* WordHyperlink_AppendRun(void* h, const char* text) { return same(H(h), KRun, newRun(H(h)->node, text)); }
 

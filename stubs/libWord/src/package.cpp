@@ -162,6 +162,11 @@ std::vector<xml_node> children(xml_node parent, const char* name) {
     return list;
 }
 
+xml_node nth(xml_node parent, const char* name, int64_t index) {
+    auto list = children(parent, name);
+    return index >= 0 && index < (int64_t)list.size() ? list[index] : xml_node();
+}
+
 xml_node insertOrdered(xml_node parent, const char* name) {
     auto known = schema().find(parent.name());
     if (known != schema().end()) {

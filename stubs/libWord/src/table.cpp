@@ -37,11 +37,6 @@ WORD_API void* WordContainer_AppendTable(void* c, int64_t columns, int64_t rows,
     return newHandle(H(c)->doc, KTable, table);
 }
 
-static xml_node nth(xml_node parent, const char* name, int64_t index) {
-    auto list = children(parent, name);
-    return index >= 0 && index < (int64_t)list.size() ? list[index] : xml_node();
-}
-
 WORD_API int64_t WordTable_GetColumnCount(void* t) { return children(H(t)->node.child("w:tblGrid"), "w:gridCol").size(); }
 WORD_API int64_t WordTable_GetRowCount(void* t) { return children(H(t)->node, "w:tr").size(); }
 WORD_API void* WordTable_RowAt(void* t, int64_t index) { return same(H(t), KRow, nth(H(t)->node, "w:tr", index)); }

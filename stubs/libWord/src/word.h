@@ -73,6 +73,7 @@ xml_node insertOrdered(xml_node parent, const char* name); // a new child, after
 void removeChild(xml_node parent, const char* name);
 xml_node child(xml_node parent, const char* name); // the first such child, empty when none
 std::vector<xml_node> children(xml_node parent, const char* name);
+xml_node nth(xml_node parent, const char* name, int64_t index); // the index-th such child, empty when none
 xml_node attr(xml_node node, const char* name, const std::string& value); // sets and returns node
 
 // Units: Twips 0, Inches 1, CM 2; EmuUnits: EMU 0, Inches 1, CM 2.
