@@ -172,7 +172,7 @@ public class Run : ParagraphItem
             double r = 0, g = 0, b = 0, a = 0;
             byte hasTextColor = 0;
             WordRun_GetTextColor(instance, ref r, ref g, ref b, ref a, ref hasTextColor);
-            return hasTextColor is 0 ? new ObjoColour(1, 0, 0, 0) : new ObjoColour((byte)(a * 255), (byte)(r * 255), (byte)(g * 255), (byte)(b * 255));
+            return hasTextColor is 0 ? new ObjoColour(255, 0, 0, 0) : new ObjoColour((byte)(a * 255), (byte)(r * 255), (byte)(g * 255), (byte)(b * 255));
         }
 
         set
@@ -214,7 +214,7 @@ public class Run : ParagraphItem
             double r = 0, g = 0, b = 0, a = 0;
             byte hasUnderlineColor = 0;
             WordRun_GetUnderlineColor(instance, ref r, ref g, ref b, ref a, ref hasUnderlineColor);
-            return hasUnderlineColor is 0 ? new ObjoColour(1, 0, 0, 0) : new ObjoColour((byte)(a * 255), (byte)(r * 255), (byte)(g * 255), (byte)(b * 255));
+            return hasUnderlineColor is 0 ? new ObjoColour(255, 0, 0, 0) : new ObjoColour((byte)(a * 255), (byte)(r * 255), (byte)(g * 255), (byte)(b * 255));
         }
     }
 

@@ -89,6 +89,11 @@ public class DocumentTests : Files
         Assert.Equal(7200, document.CreatedDateSecondsFromUTC);
         Assert.Equal(new DateTime(2026, 12, 11, 23, 5, 59), document.ModifiedDate);
         Assert.Equal(-5 * 3600 - 1800, document.ModifiedDateSecondsFromUTC);
+
+        document.CreatedDate = document.CreatedDate.AddHours(1);
+        document.ModifiedDate = document.ModifiedDate;
+        Assert.Equal((new DateTime(2026, 12, 10, 10, 30, 0), 7200L), (document.CreatedDate, document.CreatedDateSecondsFromUTC));
+        Assert.Equal(-5 * 3600 - 1800, document.ModifiedDateSecondsFromUTC);
         document.Dispose();
     }
 }

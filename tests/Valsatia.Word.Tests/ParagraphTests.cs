@@ -87,6 +87,7 @@ public class ParagraphTests : Files
         Assert.Equal(TextCaps.None, plain.Caps);
         Assert.False(plain.HasTextColor);
         Assert.False(plain.HasUnderlineColor);
+        Assert.Equal((255, 255), (plain.TextColor.Alpha, plain.UnderlineColor.Alpha));
         Assert.Equal(UnderlineStyles.Wave, plain.Underline);
         Assert.Equal(StrikeThroughs.None, plain.Strikethrough);
         Assert.Equal(BooleanAttribute.NotSet, plain.Bold);

@@ -57,6 +57,7 @@ public class TableTests : Files
         Assert.True(cell.HasBackgroundColor);
         Assert.Equal((0, 255, 0, 0), (cell.BackgroundColor.Alpha, cell.BackgroundColor.Red, cell.BackgroundColor.Green, cell.BackgroundColor.Blue));
         Assert.False(table.Cell(0, 0).HasBackgroundColor);
+        Assert.Equal(255, table.Cell(0, 0).BackgroundColor.Alpha);
         Assert.Equal(255, cell.Border(BorderParts.TopLeftToBottomRight).ColorValue.Blue);
         Assert.Equal(TableCellVerticalAlignments.Bottom, cell.VerticalAlignment);
         Assert.Equal(TableCellVerticalAlignments.NotSet, table.Cell(0, 0).VerticalAlignment);

@@ -418,7 +418,7 @@ namespace Valsatia.Word
             }
             set
             {
-                WordDocument_SetCreatedDate(instance, (Int16)value.Year, (byte)value.Month, (byte)value.Day, (byte)value.Hour, (byte)value.Minute, (byte)value.Second, 0);
+                WordDocument_SetCreatedDate(instance, (Int16)value.Year, (byte)value.Month, (byte)value.Day, (byte)value.Hour, (byte)value.Minute, (byte)value.Second, (int)CreatedDateSecondsFromUTC);
             }
         }
 
@@ -469,7 +469,7 @@ namespace Valsatia.Word
             }
             set
             {
-                WordDocument_SetModifiedDate(instance, (Int16)value.Year, (byte)value.Month, (byte)value.Day, (byte)value.Hour, (byte)value.Minute, (byte)value.Second, 0);
+                WordDocument_SetModifiedDate(instance, (Int16)value.Year, (byte)value.Month, (byte)value.Day, (byte)value.Hour, (byte)value.Minute, (byte)value.Second, (int)ModifiedDateSecondsFromUTC);
             }
         }
 

@@ -41,7 +41,7 @@ namespace Valsatia.Word
                 double r = 0, g = 0, b = 0, a = 0;
                 byte empty = 0;
                 WordTableCell_GetBackgroundColor(instance, ref r, ref g, ref b, ref a, ref empty);
-                if (empty != 0) return new ObjoColour(1, 0, 0, 0);
+                if (empty != 0) return new ObjoColour(255, 0, 0, 0);
                 return new ObjoColour((byte)(a * 255), (byte)(r * 255), (byte)(g * 255), (byte)(b * 255));
             }
             set => WordTableCell_SetBackgroundColor(instance, value.Red / 255.0, value.Green / 255.0, value.Blue / 255.0, value.Alpha / 255.0);
