@@ -7,9 +7,9 @@ namespace Valsatia.Word;
 public sealed class Bookmark : IDisposable
 {
     [DllImport("libWord", CallingConvention = CallingConvention.Cdecl)]
-    extern static IntPtr WordBookmark_GetName(IntPtr instancer);
+    extern static IntPtr WordBookmark_GetName(IntPtr instance);
     [DllImport("libWord", CallingConvention = CallingConvention.Cdecl)]
-    extern static void WordBookmark_SetName(IntPtr instancer, IntPtr value, ref int error);
+    extern static void WordBookmark_SetName(IntPtr instance, IntPtr value, ref int error);
     
     internal IntPtr instance = IntPtr.Zero;
     internal Bookmark(IntPtr instance)

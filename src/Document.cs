@@ -16,7 +16,7 @@ namespace Valsatia.Word
         static extern void WordDocument_RemoveBookmark(nint instance, nint bookmarkInstance);
 
         [DllImport("libWord", CallingConvention = CallingConvention.Cdecl)]
-        static extern void WordDocument_AppendPageBreak(nint instancer);
+        static extern void WordDocument_AppendPageBreak(nint instance);
 
         [DllImport("libWord", CallingConvention = CallingConvention.Cdecl)]
         static extern nint WordDocument_Create(nint nativePath, ref int error);

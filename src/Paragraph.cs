@@ -9,21 +9,21 @@ namespace Valsatia.Word
         [DllImport("libWord", EntryPoint = "WordParagraph_GetText", CallingConvention = CallingConvention.Cdecl)]
         static extern nint WordParagraph_GetText(nint instance);
         [DllImport("libWord", EntryPoint = "WordParagraph_IsPageBreak", CallingConvention = CallingConvention.Cdecl)]
-        static extern byte WordParagraph_IsPageBreak(nint container);
+        static extern byte WordParagraph_IsPageBreak(nint instance);
         [DllImport("libWord", EntryPoint = "WordParagraph_GetAlignment", CallingConvention = CallingConvention.Cdecl)]
-        static extern long WordParagraph_GetAlignment(nint container);
+        static extern long WordParagraph_GetAlignment(nint instance);
         [DllImport("libWord", EntryPoint = "WordParagraph_SetAlignment", CallingConvention = CallingConvention.Cdecl)]
-        static extern void WordParagraph_SetAlignment(nint container, long value);
+        static extern void WordParagraph_SetAlignment(nint instance, long value);
         [DllImport("libWord", EntryPoint = "WordParagraph_RunCount", CallingConvention = CallingConvention.Cdecl)]
-        static extern long WordParagraph_RunCount(nint container);
+        static extern long WordParagraph_RunCount(nint instance);
 
         
 
         [DllImport("libWord", EntryPoint = "WordParagraph_LogicalRunCount", CallingConvention = CallingConvention.Cdecl)]
-        static extern long WordParagraph_LogicalRunCount(nint container);
+        static extern long WordParagraph_LogicalRunCount(nint instance);
 
         [DllImport("libWord", EntryPoint = "WordParagraph__ParagraphItemCount", CallingConvention = CallingConvention.Cdecl)]
-        static extern long WordParagraph__ParagraphItemCount(nint container);
+        static extern long WordParagraph__ParagraphItemCount(nint instance);
 
      
 
@@ -182,7 +182,6 @@ namespace Valsatia.Word
         }
         public Run? AppendShapeRun(ShapeTypes shapeType, double x, double y, double cx, double cy, EmuUnits emuUnit)
         {
-            // Call the actual library function
             int error = 0;
             var runInstance = WordParagraph_AppendShapeRun(instance, (long)shapeType, x, y, cx, cy, (long)emuUnit, ref error);
             Run? result = null;
@@ -200,7 +199,6 @@ namespace Valsatia.Word
         }
         public Run? AppendShapeGroupRun(ShapeTypes shapeType, double x, double y, double cx, double cy, EmuUnits emuUnit)
         {
-            // Call the actual library function
             int error = 0;
             var runInstance = WordParagraph_AppendShapeGroupRun(instance, (long)shapeType, x, y, cx, cy, (long)emuUnit, ref error);
             Run? result = null;

@@ -25,13 +25,13 @@ namespace Valsatia.Word
         {
             get
             {
-                var instance1 = WordParagraphStyle_GetParentStyle(instance);
-                if (instance1 == IntPtr.Zero)
+                var parentInstance = WordParagraphStyle_GetParentStyle(instance);
+                if (parentInstance == IntPtr.Zero)
                 {
                     return null;
                 }
 
-                return new ParagraphStyle(instance1);
+                return new ParagraphStyle(parentInstance);
             }
         }
     }

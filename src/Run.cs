@@ -385,7 +385,7 @@ public class Run : ParagraphItem
 
         set
         {
-            WordRun_SetStrikethrough(instance, (int)value);
+            WordRun_SetStrikethrough(instance, (long)value);
         }
     }
 

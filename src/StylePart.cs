@@ -53,7 +53,7 @@ public class StylePart : IDisposable
     public ObjoColour TextColor
     {
         get {
-            ObjoColour result = new ObjoColour((byte)(255), (byte)(0), (byte)(0), (byte)(0));
+            ObjoColour result = new ObjoColour(255, 0, 0, 0);
             double r = 0, g = 0, b = 0, a = 0;
             byte hasTextColor = 0;
             WordStylePart_GetTextColor(this.instance, ref r, ref g, ref b, ref a, ref hasTextColor);
@@ -89,7 +89,7 @@ public class StylePart : IDisposable
     public ObjoColour UnderlineColor
     {
         get {
-            ObjoColour result = new ObjoColour((byte)(255), (byte)(0), (byte)(0), (byte)(0));
+            ObjoColour result = new ObjoColour(255, 0, 0, 0);
             double r = 0, g = 0, b = 0, a = 0;
             byte hasUnderLineColor = 0;
             WordStylePart_GetUnderlineColor(this.instance, ref r, ref g, ref b, ref a, ref hasUnderLineColor);
